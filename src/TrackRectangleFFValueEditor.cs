@@ -1,0 +1,74 @@
+using System;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Windows.Forms.Design;
+using System.Reflection;
+using System.Drawing.Design;
+using System.Windows.Forms;
+
+namespace GALDALOR.Instruments.Common 
+{
+	/// <summary>
+	/// Drop-down editor that shows a TrackRectangleFF for a RectangleFF property. The component
+	/// being edited must implement ITrackRectangleFFInfo so it can configure the control.
+	/// </summary>
+	public class TrackRectangleFFValueEditor : UITypeEditor 
+	{
+		protected UIConfigDialog uicd;
+		protected ITypeDescriptorContext cont;
+		private IWindowsFormsEditorService edSvc;
+		private TrackRectangleFF control;
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) 
+		{
+		
+			if (context != null && context.Instance != null && provider != null) 
+			{
+				edSvc = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+			
+				if (edSvc != null) 
+				{
+				
+					control = new TrackRectangleFF();
+					cont = context;
+					((ITrackRectangleFFInfo)context.Instance).Configure(context.PropertyDescriptor.Name , control);
+
+					control.ValueChanged += new EventHandler(OnValueChanged);
+					control.ShowValue = true;
+
+					// The initial value is set after ValueChanged is hooked, so the assignment may
+					// already push the value back to the instance.
+					control.Value = (RectangleFF)value;
+
+					edSvc.DropDownControl(control);
+				}
+			}
+			// The original value is returned. Edits reach the component only through
+			// OnValueChanged, which sets the property by reflection.
+			return value;
+		}
+
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) 
+		{
+			if (context != null && context.Instance != null)
+				return UITypeEditorEditStyle.DropDown;
+			else
+				return base.GetEditStyle(context);
+
+		}
+		
+		private void OnValueChanged(object sender, EventArgs e) 
+		{
+			// The property is looked up by its descriptor name on the runtime type, so it must be
+			// a public instance property with that name.
+			PropertyInfo pi = cont.Instance.GetType().GetProperty(cont.PropertyDescriptor.Name);
+			pi.SetValue(cont.Instance , control.Value , null);
+
+			// A null sender closes the drop-down after the value is applied.
+			if (edSvc != null && sender == null) 
+			{
+				edSvc.CloseDropDown();
+			}
+		}
+	}
+}
