@@ -81,7 +81,7 @@ namespace GALDALOR.Instruments.Common
 			((IBaseCollectionObject)annular).Initialize(_control,this);
 			// Each added Annular takes this collection's radii, replacing any radii it already
 			// had.
-			annular.Initialize(_innerRadius,_outerRadius);
+			annular.SetRadii(_innerRadius,_outerRadius);
 			int result = _list.Add(annular);
 			if(_control != null)
 			{

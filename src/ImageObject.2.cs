@@ -215,7 +215,7 @@ namespace GALDALOR.Instruments.Common
 
 		internal void SetObjectName(ImageObject obj, string name)
 		{
-			obj._name = MakeName(name);
+			obj._Name = MakeName(name);
 		}
 
 		IBaseObject IBaseCollection.CreateObject()

@@ -75,7 +75,7 @@ namespace GALDALOR.Instruments.Common
 				// _Name here. The tree node text below shows whatever _Name holds afterwards.
 				if(_collection !=null)
 				{
-					_collection.RenameObject(this,value);
+					_collection.SetObjectName(this,value);
 				}
 				else
 				{
@@ -153,12 +153,12 @@ namespace GALDALOR.Instruments.Common
 		{ 
 			// An empty list would throw here. The object is expected to be in its own collection,
 			// so the list has at least one item.
-			if(this == _collection._list[0]) return false;
+			if(this == _collection._objectArray[0]) return false;
 			else return true;
 		}
 		bool IBaseObject.CanReorderDown() 
 		{ 
-			if(this == _collection._list[_collection._list.Count-1]) return false;
+			if(this == _collection._objectArray[_collection._objectArray.Count-1]) return false;
 			else return true;
 		}
 
@@ -168,12 +168,12 @@ namespace GALDALOR.Instruments.Common
 		/// </summary>
 		bool IBaseObject.TreeReorderUp() 
 		{
-			for(int i = 0; i<_collection._list.Count; i++)
+			for(int i = 0; i<_collection._objectArray.Count; i++)
 			{
-				if(_collection._list[i] == this)
+				if(_collection._objectArray[i] == this)
 				{
 					// Reverse over two items swaps this object with the one before it.
-					_collection._list.Reverse(i-1,2);
+					_collection._objectArray.Reverse(i-1,2);
 					((IBaseObject) _collection).GetTreeNode().Nodes.Clear();
 					((IBaseObject) _collection).ConfigureTree(_dialog,((IBaseObject) _collection).GetTreeNode());
 					_treeNode.TreeView.SelectedNode = _treeNode;
@@ -191,11 +191,11 @@ namespace GALDALOR.Instruments.Common
 		/// </summary>
 		bool IBaseObject.TreeReorderDown() 
 		{
-			for(int i = 0; i<_collection._list.Count; i++)
+			for(int i = 0; i<_collection._objectArray.Count; i++)
 			{
-				if(_collection._list[i] == this)
+				if(_collection._objectArray[i] == this)
 				{
-					_collection._list.Reverse(i,2);
+					_collection._objectArray.Reverse(i,2);
 					((IBaseObject) _collection).GetTreeNode().Nodes.Clear();
 					((IBaseObject) _collection).ConfigureTree(_dialog,((IBaseObject) _collection).GetTreeNode());
 					_treeNode.TreeView.SelectedNode = _treeNode;
