@@ -135,8 +135,8 @@ namespace GALDALOR.Instruments.Common
 			startValue = 0.0;
 			endValue = 10.0;
 			visible = true;
-			innerRadius = 0.8f;
-			outerRadius = 0.85f;
+			innerRadius = -1f;
+			outerRadius = -1f;
 		}
 
 		#region public Properties

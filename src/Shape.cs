@@ -113,11 +113,12 @@ namespace GALDALOR.Instruments.Common
 				_gradientRect.Height = 2;
 			}
 
+			info.AddValue("Picture", _pictureIndex, "[none]");
+
 			// Written as a plain RectangleF. ReadXML reads it back through a RectangleF temporary
 			// in the same way.
 			info.AddValue("GradientExtents", (RectangleF)_gradientRect, new RectangleF(-1,-1,2,2));
 
-			info.AddValue("Picture", _pictureIndex, "[none]");
 			info.AddValue("Image", _picture);
 		}
 

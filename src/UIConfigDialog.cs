@@ -223,13 +223,13 @@ namespace GALDALOR.Instruments.Common
             // 
             this.toolBar1.AutoSize = false;
             this.toolBar1.Buttons.AddRange(new System.Windows.Forms.ToolBarButton[] {
-																						 this.Cut4,
-																						 this.Copy4,
-																						 this.Paste4,
-																						 this.Delete4,
-																						 this.Insert2,
-																						 this.Reorder1,
-																						 this.Reorder6
+																						 this.Reorder2,
+																						 this.Reorder4,
+																						 this.Cut3,
+																						 this.Copy3,
+																						 this.Paste3,
+																						 this.Delete3,
+																						 this.Insert
 																					 });
             this.toolBar1.ButtonSize = new System.Drawing.Size(23, 22);
             this.toolBar1.Divider = false;
