@@ -743,13 +743,13 @@ namespace GALDALOR.Instruments.Common
 						{
 							string	tickLabel = x.ToString("G5");
 							SizeF	size;
-							size		= g.MeasureString(tickLabel,_font);
 							labelpos	= new PointF(_labelRadius*(float)Math.Sin(position*3.14159f/180f),_labelRadius*(float)Math.Cos(position*3.14159f/180f));
 							g.TranslateTransform(labelpos.X,labelpos.Y,System.Drawing.Drawing2D.MatrixOrder.Prepend);
 							// The label is drawn in a frame scaled by 0.02 with Y flipped, so font
 							// units are much smaller than scale units and the text appears
 							// upright.
 							g.ScaleTransform(.02f,-.02f);
+							size		= g.MeasureString(tickLabel,_font);
 							if(_labelRotated==true)
 							{
 								g.RotateTransform(position,System.Drawing.Drawing2D.MatrixOrder.Prepend);
@@ -814,10 +814,10 @@ namespace GALDALOR.Instruments.Common
 								}
 							}
 							SizeF	size;
-							size =	g.MeasureString(tickLabel,_font);
 							labelpos	= new PointF(_labelRadius*(float)Math.Sin(position*3.14159f/180f),_labelRadius*(float)Math.Cos(position*3.14159f/180f));
 							g.TranslateTransform(labelpos.X,labelpos.Y,System.Drawing.Drawing2D.MatrixOrder.Prepend);
 							g.ScaleTransform(.02f,-.02f);
+							size =	g.MeasureString(tickLabel,_font);
 							if(_labelRotated==true)
 							{
 								g.RotateTransform(position,System.Drawing.Drawing2D.MatrixOrder.Prepend);

@@ -95,9 +95,11 @@ namespace GALDALOR.Instruments.Common
 		protected override void OnPaint(Graphics g)
 		{
 			Matrix m = g.Transform;
-			SizeF size = g.MeasureString(_text,_font);
 			g.TranslateTransform(_position.X,_position.Y,MatrixOrder.Prepend);
 			g.ScaleTransform(.02f,-.02f);
+			// Measured in the text's own frame: libgdiplus fails on a font measured at the
+			// gauge's full scale.
+			SizeF size = g.MeasureString(_text,_font);
 			g.TranslateTransform(-size.Width/2F,-size.Height/2F);
 			g.DrawString(_text,_font,new SolidBrush(_color),0,0);
 			g.Transform = m;
