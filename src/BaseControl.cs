@@ -13,7 +13,7 @@ namespace GALDALOR.Instruments.Common
 	/// Base for all gauges: the static layer is drawn once into a cached bitmap, and the dynamic
 	/// layer is drawn on top on every paint.
 	/// </summary>
-	[Serializable]
+	[Serializable, Designer(typeof(BaseDesigner))]
 	public abstract class BaseControl : Control, IBaseControl
 	{
         #region Instance variables

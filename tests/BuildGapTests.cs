@@ -12,26 +12,6 @@ namespace GALDALOR.Instruments.Common.Tests
 	/// </summary>
 	public class BuildGapTests
 	{
-		internal static Bitmap Draw(TestGauge gauge)
-		{
-			gauge.Size = new Size(200, 200);
-			Bitmap bmp = new Bitmap(200, 200);
-			gauge.DrawToBitmap(bmp, new Rectangle(0, 0, 200, 200));
-			return bmp;
-		}
-
-		internal static int Count(Bitmap bmp, Rectangle area, Func<Color, bool> match)
-		{
-			int n = 0;
-			for(int x = area.Left; x < area.Right; x++)
-				for(int y = area.Top; y < area.Bottom; y++)
-					if(match(bmp.GetPixel(x, y))) n++;
-			return n;
-		}
-
-		internal static bool Red(Color c) { return c.R > 180 && c.G < 100 && c.B < 100; }
-		internal static bool Dark(Color c) { return c.R < 90 && c.G < 90 && c.B < 90; }
-
 		[Fact]
 		public void CaptionPaintsAtItsPositionAndReadsBackFromXml()
 		{
@@ -42,10 +22,10 @@ namespace GALDALOR.Instruments.Common.Tests
 			cap.Position = new PointFF(0.5f, 0.5f);
 			cap.Font = new Font("Arial", 14f, FontStyle.Bold);
 
-			Bitmap bmp = Draw(gauge);
+			Bitmap bmp = Pixels.Draw(gauge);
 			// (0.5, 0.5) with Y up is the upper-right quadrant of the 200 pixel gauge.
-			Assert.True(Count(bmp, new Rectangle(100, 0, 100, 100), Red) > 20);
-			Assert.Equal(0, Count(bmp, new Rectangle(0, 100, 200, 100), Red));
+			Assert.True(Pixels.Count(bmp, new Rectangle(100, 0, 100, 100), Pixels.Red) > 20);
+			Assert.Equal(0, Pixels.Count(bmp, new Rectangle(0, 100, 200, 100), Pixels.Red));
 
 			XMLPersist xml = new XMLPersist(XMLMode.StringWrite, "");
 			xml.AddValue("Captions", gauge.Captions);
@@ -78,11 +58,11 @@ namespace GALDALOR.Instruments.Common.Tests
 
 			gauge.Ticks.Remove(own);
 			tick.LabelVisible = false;
-			Bitmap bmp = Draw(gauge);
+			Bitmap bmp = Pixels.Draw(gauge);
 			// Value 0 sits at -135 degrees (lower left), value 5 at 0 degrees (top), at radius 0.85.
-			Assert.True(Count(bmp, new Rectangle(36, 156, 8, 8), Dark) > 10);
-			Assert.True(Count(bmp, new Rectangle(96, 11, 8, 8), Dark) > 10);
-			Assert.Equal(0, Count(bmp, new Rectangle(90, 180, 20, 20), Dark));
+			Assert.True(Pixels.Count(bmp, new Rectangle(36, 156, 8, 8), Pixels.Dark) > 10);
+			Assert.True(Pixels.Count(bmp, new Rectangle(96, 11, 8, 8), Pixels.Dark) > 10);
+			Assert.Equal(0, Pixels.Count(bmp, new Rectangle(90, 180, 20, 20), Pixels.Dark));
 		}
 
 		[Fact]

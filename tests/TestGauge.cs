@@ -14,7 +14,7 @@ namespace GALDALOR.Instruments.Common.Tests
 	/// linear scale from 0 to 10 over 270 degrees (x = r sin(angle), y = r cos(angle), Y up).
 	/// </summary>
 	[LicenseProvider(typeof(BaseLicenseProvider))]
-	public class TestGauge : BaseControl, IScale
+	public class TestGauge : BaseControl, IScale, IUsesImages
 	{
 		private static Timer _noticeCloser;
 		public static int NoticesClosed;
@@ -59,7 +59,10 @@ namespace GALDALOR.Instruments.Common.Tests
 
 		public override Type GetBaseControlType() { return typeof(TestGauge); }
 		public CaptionCollection Captions { get { return _captions; } }
+		public ImageCollection Images { get; set; }
 		public int StaticPaints, DynamicPaints;
+		/// <summary>The values the scale was asked to place, in order.</summary>
+		public System.Collections.Generic.List<double> Asked = new System.Collections.Generic.List<double>();
 
 		/// <summary>Centred unit-radius frame, Y up.</summary>
 		protected override void OnPaintStatic(Graphics g)
@@ -90,6 +93,7 @@ namespace GALDALOR.Instruments.Common.Tests
 		public bool LogScale { get { return _log; } set { _log = value; } }
 		public float GetPosition(double Value)
 		{
+			Asked.Add(Value);
 			double f = _log ? (Math.Log10(Value) - Math.Log10(_min)) / (Math.Log10(_max) - Math.Log10(_min))
 				: (Value - _min) / (_max - _min);
 			return (float)(-135 + 270 * f);
@@ -102,6 +106,57 @@ namespace GALDALOR.Instruments.Common.Tests
 			return _log ? Math.Pow(10, Math.Log10(_min) + f * (Math.Log10(_max) - Math.Log10(_min))) : _min + f * (_max - _min);
 		}
 		#endregion
+	}
+
+	/// <summary>
+	/// Paints into bitmaps and reads pixels back.
+	/// </summary>
+	public static class Pixels
+	{
+		public static Bitmap Draw(TestGauge gauge)
+		{
+			gauge.Size = new Size(200, 200);
+			Bitmap bmp = new Bitmap(200, 200);
+			gauge.DrawToBitmap(bmp, new Rectangle(0, 0, 200, 200));
+			return bmp;
+		}
+
+		/// <summary>Paints an object in a 100 pixel unit-radius frame, Y up, on white.</summary>
+		public static Bitmap Render(IBaseObject o)
+		{
+			Bitmap bmp = new Bitmap(100, 100);
+			using(Graphics g = Graphics.FromImage(bmp))
+			{
+				g.Clear(Color.White);
+				g.TranslateTransform(50, 50);
+				g.ScaleTransform(50, -50);
+				o.OnPaint(g);
+			}
+			return bmp;
+		}
+
+		public static int Count(Bitmap bmp, Rectangle area, Func<Color, bool> match)
+		{
+			int n = 0;
+			for(int x = area.Left; x < area.Right; x++)
+				for(int y = area.Top; y < area.Bottom; y++)
+					if(match(bmp.GetPixel(x, y))) n++;
+			return n;
+		}
+
+		public static int Count(Bitmap bmp, Func<Color, bool> match) { return Count(bmp, new Rectangle(Point.Empty, bmp.Size), match); }
+
+		public static bool Same(Bitmap a, Bitmap b)
+		{
+			for(int x = 0; x < a.Width; x++)
+				for(int y = 0; y < a.Height; y++)
+					if(a.GetPixel(x, y).ToArgb() != b.GetPixel(x, y).ToArgb()) return false;
+			return true;
+		}
+
+		public static bool Red(Color c) { return c.R > 180 && c.G < 100 && c.B < 100; }
+		public static bool Dark(Color c) { return c.R < 90 && c.G < 90 && c.B < 90; }
+		public static bool White(Color c) { return c.R > 250 && c.G > 250 && c.B > 250; }
 	}
 
 	/// <summary>
