@@ -831,6 +831,7 @@ namespace GALDALOR.Instruments.Common
 								switch(_labelAlign)
 								{
 									case LabelAlignment.Left:
+										offsetX = 0;
 										break;
 									case LabelAlignment.Center:
 										offsetX = -size.Width*0.5F;
