@@ -121,15 +121,15 @@ namespace GALDALOR.Instruments.Common.Tests
 			return bmp;
 		}
 
-		/// <summary>Paints an object in a 100 pixel unit-radius frame, Y up, on white.</summary>
-		public static Bitmap Render(IBaseObject o)
+		/// <summary>Paints an object in a 100 pixel unit-radius frame (or another scale), Y up, on white.</summary>
+		public static Bitmap Render(IBaseObject o, float scale = 50)
 		{
 			Bitmap bmp = new Bitmap(100, 100);
 			using(Graphics g = Graphics.FromImage(bmp))
 			{
 				g.Clear(Color.White);
 				g.TranslateTransform(50, 50);
-				g.ScaleTransform(50, -50);
+				g.ScaleTransform(scale, -scale);
 				o.OnPaint(g);
 			}
 			return bmp;
