@@ -16,6 +16,7 @@ namespace GALDALOR.Instruments.Common.Tests
 	[LicenseProvider(typeof(BaseLicenseProvider))]
 	public class TestGauge : BaseControl, IScale, IUsesImages
 	{
+		[ThreadStatic]
 		private static Timer _noticeCloser;
 		public static int NoticesClosed;
 		public AnnularCollection Annulars;
@@ -29,6 +30,13 @@ namespace GALDALOR.Instruments.Common.Tests
 		/// </summary>
 		public static TestGauge Create()
 		{
+			CloseMessageBoxesOnThisThread();
+			return new TestGauge();
+		}
+
+		/// <summary>A Windows Forms timer ticks only on its own thread's message loop.</summary>
+		public static void CloseMessageBoxesOnThisThread()
+		{
 			if(_noticeCloser == null)
 			{
 				_noticeCloser = new Timer();
@@ -36,7 +44,6 @@ namespace GALDALOR.Instruments.Common.Tests
 				_noticeCloser.Tick += new EventHandler(CloseMessageBoxes);
 				_noticeCloser.Start();
 			}
-			return new TestGauge();
 		}
 
 		private static void CloseMessageBoxes(object sender, EventArgs e)

@@ -107,6 +107,7 @@ namespace GALDALOR.Instruments.Common.Tests
 		[Fact]
 		public void AnAttributeAfterAChildElementIsRefused()
 		{
+			TestGauge.CloseMessageBoxesOnThisThread();
 			XMLPersist xml = new XMLPersist(XMLMode.StringWrite, "");
 			xml.AddValue("Point", new PointF(1, 1));
 			Assert.Throws<InvalidOperationException>(() => xml.AddValue("Late", 1, 0));
