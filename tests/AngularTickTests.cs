@@ -158,12 +158,9 @@ namespace GALDALOR.Instruments.Common.Tests
 			tick.TextLabel = "lo,hi";
 			tick.LabelColor = Color.Red;
 			tick.Font = new Font("Arial", 12f, FontStyle.Italic);
-			XMLPersist xml = new XMLPersist(XMLMode.StringWrite, "");
-			xml.AddValue("Ticks", gauge.Ticks);
-			xml.Close();
 
 			TestGauge other = TestGauge.Create();
-			new XMLPersist(XMLMode.StringRead, xml.DataString).GetValue("Ticks", (object)other.Ticks);
+			new XMLPersist(XMLMode.StringRead, SlipTests.Save("Ticks", gauge.Ticks)).GetValue("Ticks", (object)other.Ticks);
 			AngularTick back = other.Ticks[0];
 			Assert.Equal(-5, back.StartValue);
 			Assert.Equal(0.5f, back.Delta);

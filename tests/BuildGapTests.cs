@@ -27,11 +27,8 @@ namespace GALDALOR.Instruments.Common.Tests
 			Assert.True(Pixels.Count(bmp, new Rectangle(100, 0, 100, 100), Pixels.Red) > 20);
 			Assert.Equal(0, Pixels.Count(bmp, new Rectangle(0, 100, 200, 100), Pixels.Red));
 
-			XMLPersist xml = new XMLPersist(XMLMode.StringWrite, "");
-			xml.AddValue("Captions", gauge.Captions);
-			xml.Close();
 			TestGauge other = TestGauge.Create();
-			new XMLPersist(XMLMode.StringRead, xml.DataString).GetValue("Captions", (object)other.Captions);
+			new XMLPersist(XMLMode.StringRead, SlipTests.Save("Captions", gauge.Captions)).GetValue("Captions", (object)other.Captions);
 			Caption back = other.Captions[0];
 			Assert.Equal("Hi", back.Text);
 			Assert.Equal(Color.Red.ToArgb(), back.Color.ToArgb());
