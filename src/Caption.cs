@@ -131,7 +131,6 @@ namespace GALDALOR.Instruments.Common
 			_position.X = p.X;
 			_position.Y = p.Y;
 			info.GetValue("Font", ref _font, new Font("Arial",10f));
-			StaticUpdate();
 		}
 		#endregion
 

@@ -29,6 +29,9 @@ namespace GALDALOR.Instruments.Common.Tests
 			TestGauge gauge = (TestGauge)host.CreateComponent(typeof(TestGauge));
 			BaseDesigner designer = Assert.IsType<BaseDesigner>(host.GetDesigner(gauge));
 			Assert.Equal("Advanced Configuration", designer.Verbs[0].Text);
+			System.Collections.Generic.List<string> roots = DialogTests.WhenDialogOpens();
+			designer.Verbs[0].Invoke();
+			Assert.Equal(new[] { "Annulars", "AngularTicks", "Captions", "selected Annulars" }, roots);
 
 			int changes = 0;
 			((IComponentChangeService)host.GetService(typeof(IComponentChangeService))).ComponentChanged += delegate { changes++; };

@@ -49,13 +49,13 @@ namespace GALDALOR.Instruments.Common.Tests
 			return texts;
 		}
 
-		[Fact]
-		public void EditorOpensTheDialogWithTheGaugesCollections()
+		/// <summary>
+		/// Reads the tree of the next configuration dialog that opens, then closes it as a
+		/// person would.
+		/// </summary>
+		internal static List<string> WhenDialogOpens()
 		{
-			TestGauge gauge = TestGauge.Create();
-			gauge.Captions.Create();
 			List<string> roots = new List<string>();
-			string selected = null;
 			Timer inspect = new Timer();
 			inspect.Interval = 100;
 			inspect.Tick += delegate
@@ -66,17 +66,25 @@ namespace GALDALOR.Instruments.Common.Tests
 					if(dlg == null) continue;
 					inspect.Stop();
 					foreach(TreeNode n in Tree(dlg).Nodes) roots.Add(n.Text);
-					selected = Tree(dlg).SelectedNode.Text;
+					roots.Add("selected " + Tree(dlg).SelectedNode.Text);
 					dlg.Close();
 				}
 			};
 			inspect.Start();
+			return roots;
+		}
+
+		[Fact]
+		public void EditorOpensTheDialogWithTheGaugesCollections()
+		{
+			TestGauge gauge = TestGauge.Create();
+			gauge.Captions.Create();
+			List<string> roots = WhenDialogOpens();
 			TestEditorService svc = new TestEditorService(gauge, "RefreshRate");
 			ElipseConfigEditor editor = new ElipseConfigEditor();
 			Assert.Equal(System.Drawing.Design.UITypeEditorEditStyle.Modal, editor.GetEditStyle(svc));
 			Assert.Equal(30, editor.EditValue(svc, svc, 30));
-			Assert.Equal(new[] { "Annulars", "AngularTicks", "Captions" }, roots);
-			Assert.Equal("Annulars", selected);
+			Assert.Equal(new[] { "Annulars", "AngularTicks", "Captions", "selected Annulars" }, roots);
 		}
 
 		[Fact]
