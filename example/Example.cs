@@ -14,7 +14,7 @@ namespace GALDALOR.Instruments.Common.Example
 	/// y = r cos(angle), Y up.
 	/// </summary>
 	[LicenseProvider(typeof(BaseLicenseProvider))]
-	public class DialGauge : BaseControl, IScale
+	public class DialGauge : BaseControl, IScale, IUsesImages
 	{
 		#region Instance variables
 		private AngularTickCollection _ticks;
@@ -23,6 +23,7 @@ namespace GALDALOR.Instruments.Common.Example
 		private double _minValue = 0;
 		private double _maxValue = 10;
 		private bool _logScale;
+		private ImageCollection _images = new ImageCollection();
 		#endregion
 
 		#region Creation
@@ -108,7 +109,17 @@ namespace GALDALOR.Instruments.Common.Example
 			dlg.AddObject(_ticks);
 			dlg.AddObject(_annulars);
 			dlg.AddObject(_captions);
+			dlg.AddObject(_images);
 			dlg.SetSelectedObject(null);
+		}
+		#endregion
+
+		#region IUsesImages implementation
+		[Browsable(false)]
+		public ImageCollection Images
+		{
+			get{return _images;}
+			set{_images = value;}
 		}
 		#endregion
 
