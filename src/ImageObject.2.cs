@@ -320,7 +320,7 @@ namespace GALDALOR.Instruments.Common
 		void IBaseObject.TreeInsertNew()
 		{
 			IBaseObject newObj = ((IBaseCollection)this).CreateObject();
-			if(_dialog!=null)
+			if(_dialog!=null && newObj!=null)
 				_dialog.AddObject(newObj,_treeNode);
 			((IBaseControl)this).StaticUpdate();
 		}

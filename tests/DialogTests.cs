@@ -166,5 +166,36 @@ namespace GALDALOR.Instruments.Common.Tests
 			Assert.Same(a, images[0]);
 			Assert.Equal(1, images.Count);
 		}
+
+		/// <summary>
+		/// Cancelling the file dialog of "Insert New" under Images means no new image.
+		/// </summary>
+		[Fact]
+		public void CancelledInsertNewAddsNoImage()
+		{
+			TestGauge gauge = TestGauge.Create();
+			ImageCollection images = new ImageCollection();
+			UIConfigDialog dlg = new UIConfigDialog(gauge);
+			dlg.AddObject(images);
+			((IBaseControl)gauge).ConfigureDialog(dlg);
+			int cancelled = 0;
+			Timer cancel = new Timer();
+			cancel.Interval = 100;
+			cancel.Tick += delegate
+			{
+				foreach(Form f in new System.Collections.ArrayList(Application.OpenForms))
+				{
+					if(!f.Modal) continue;
+					cancelled++;
+					f.Close();
+				}
+			};
+			cancel.Start();
+			Click(dlg, "Insert New");
+			cancel.Stop();
+			Assert.Equal(1, cancelled);
+			Assert.Equal(0, images.Count);
+			Assert.Empty(Tree(dlg).Nodes[0].Nodes);
+		}
 	}
 }
