@@ -42,7 +42,6 @@ namespace GALDALOR.Instruments.Common.Example
 			caption.Text = "Dial";
 			caption.Position = new PointFF(0, -0.7f);
 			((IBaseObject)caption).PutName("Title");
-			RefreshRate = 30;
 		}
 
 		public override Type GetBaseControlType()

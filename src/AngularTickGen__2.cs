@@ -755,7 +755,8 @@ namespace GALDALOR.Instruments.Common
 								g.RotateTransform(position,System.Drawing.Drawing2D.MatrixOrder.Prepend);
 							}
 							g.TranslateTransform(-size.Width/2F,-size.Height/2F);
-							g.DrawString(tickLabel,_font,new SolidBrush(_labelColor),0,0,sFormat);
+							using(SolidBrush labelBrush = new SolidBrush(_labelColor))
+								g.DrawString(tickLabel,_font,labelBrush,0,0,sFormat);
 							g.Transform = oMatrix;
 						}
 
@@ -866,7 +867,8 @@ namespace GALDALOR.Instruments.Common
 								}
 							}
 							g.TranslateTransform(offsetX,offsetY);
-							g.DrawString(tickLabel,_font,new SolidBrush(_labelColor),0,0,sFormat);
+							using(SolidBrush labelBrush = new SolidBrush(_labelColor))
+								g.DrawString(tickLabel,_font,labelBrush,0,0,sFormat);
 							g.Transform = oMatrix;
 						}
 					}

@@ -183,6 +183,7 @@ namespace GALDALOR.Instruments.Common
 				{
 					if (value && (startValue > 0))
 						startValue = -startValue;
+					UpdateShape();
 				}
 
 				else
@@ -236,6 +237,7 @@ namespace GALDALOR.Instruments.Common
 				{
 					if (value && (endValue > 0))
 						endValue = -endValue;
+					UpdateShape();
 				}
 				else
 				{

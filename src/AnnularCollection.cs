@@ -79,8 +79,7 @@ namespace GALDALOR.Instruments.Common
 		public int Add(Annular annular)
 		{
 			((IBaseCollectionObject)annular).Initialize(_control,this);
-			// Each added Annular takes this collection's radii, replacing any radii it already
-			// had.
+			// Each added Annular takes this collection's radii for any radius it has not set.
 			annular.SetRadii(_innerRadius,_outerRadius);
 			int result = _list.Add(annular);
 			if(_control != null)

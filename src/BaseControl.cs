@@ -66,14 +66,25 @@ namespace GALDALOR.Instruments.Common
             SetStyle(ControlStyles.SupportsTransparentBackColor, true);   
 			SetStyle(ControlStyles.Opaque,false );
 
-            // The timer runs only once RefreshRate is set, because that setter is the only place
-            // it is enabled.
+            // The timer runs from the start at the default rate; RefreshRate changes its interval.
             _updateTimer = new Timer();
             _updateTimer.Tick +=new EventHandler(OnTimedEvent);
             _needsUpdate = false;
             // Roughly 30 redraws per second: 1000 / 30 gives 33 ms.
             _interval = 33;
+            _updateTimer.Interval = _interval;
+            _updateTimer.Enabled = true;
             _smoothingMode = SmoothingMode.Default;
+        }
+
+        /// <summary>
+        /// Stops and releases the redraw timer with the control.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if(disposing)
+                _updateTimer.Dispose();
+            base.Dispose(disposing);
         }
 
         protected virtual void BeginInit()	
@@ -219,6 +230,7 @@ namespace GALDALOR.Instruments.Common
 			// A new size needs a new static bitmap, so the cache is marked for rebuilding.
 			_initialized = true;
 			Invalidate();
+			base.OnResize(pe);
 		}
 
 		/// <summary>
@@ -264,12 +276,15 @@ namespace GALDALOR.Instruments.Common
 				_initialized = false;
 				// The bitmap matches the current size; painting before the first build would find
 				// _staticBitmap null.
+				if(_staticBitmap!=null) _staticBitmap.Dispose();
 				_staticBitmap = new Bitmap(Bounds.Width,Bounds.Height,pe.Graphics);
 				Graphics gr = Graphics.FromImage(_staticBitmap);
 				OnPaintStatic(gr);
 				// The transform left by OnPaintStatic is reused, so the dynamic layer draws in the
 				// same coordinates as the static one.
+				if(_savedXForm!=null) _savedXForm.Dispose();
 				_savedXForm = gr.Transform;
+				gr.Dispose();
 			}
 			Graphics g = pe.Graphics;
 			g.SmoothingMode = this.SmoothingMode;
@@ -373,6 +388,8 @@ namespace GALDALOR.Instruments.Common
             this.Width = oldwidth;
             this.Height = oldheight;
             b.Save(name + "." + format.ToString().ToLower(),format);
+            pev.Graphics.Dispose();
+            b.Dispose();
         }
         public void SaveImage(string name,System.Drawing.Imaging.ImageFormat format)
         {
@@ -380,6 +397,8 @@ namespace GALDALOR.Instruments.Common
             PaintEventArgs pev = new PaintEventArgs(Graphics.FromImage(b),new Rectangle(0,0,this.Width,this.Height));
             InvokePaint(this,pev);
             b.Save(name + "." + format.ToString().ToLower(),format);
+            pev.Graphics.Dispose();
+            b.Dispose();
         }
         #endregion
         #region Config dialog
@@ -391,6 +410,7 @@ namespace GALDALOR.Instruments.Common
 			dlg.Control = control;
 			control.ConfigureDialog(dlg);
 			dlg.ShowDialog();
+			dlg.Dispose();
 		}
 		void IBaseControl.ConfigureDialog(UIConfigDialog dlg)
 		{

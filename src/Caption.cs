@@ -101,7 +101,8 @@ namespace GALDALOR.Instruments.Common
 			// gauge's full scale.
 			SizeF size = g.MeasureString(_text,_font);
 			g.TranslateTransform(-size.Width/2F,-size.Height/2F);
-			g.DrawString(_text,_font,new SolidBrush(_color),0,0);
+			using(SolidBrush brush = new SolidBrush(_color))
+				g.DrawString(_text,_font,brush,0,0);
 			g.Transform = m;
 		}
 		#endregion

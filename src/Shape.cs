@@ -91,6 +91,12 @@ namespace GALDALOR.Instruments.Common
 		{
 			if (_picture != null)
 				_picture.Updated -= new EventHandler(OnImageChanged);
+			if (_matrix != null) _matrix.Dispose();
+			if (path != null) path.Dispose();
+			if (_brush != null) _brush.Dispose();
+			if (_solidPen != null) _solidPen.Dispose();
+			if (_insetPen != null) _insetPen.Dispose();
+			if (_raisedPen != null) _raisedPen.Dispose();
 		}
 
 		protected override void WriteXML(XMLPersist info)
@@ -633,6 +639,11 @@ namespace GALDALOR.Instruments.Common
 			// Cleared first. Every setter and the image and gradient-rectangle change events set
 			// it again to make the next paint rebuild the brush and pens.
 			_rebuild = false;
+			// The brush and pens of the last build are released before new ones are made.
+			if (_brush != null) _brush.Dispose();
+			if (_solidPen != null) _solidPen.Dispose();
+			if (_insetPen != null) _insetPen.Dispose();
+			if (_raisedPen != null) _raisedPen.Dispose();
 
 			Color c;
 
@@ -767,6 +778,8 @@ namespace GALDALOR.Instruments.Common
 					// Scaling seems to work correctly in this way
 					g.DrawImage(_picture.GetImage(), _localExtents.X, _localExtents.Y + _localExtents.Height, _localExtents.Width, -_localExtents.Height);
 					g.Clip = save;
+					clip.Dispose();
+					save.Dispose();
 					break;
 				}
 				default:
@@ -783,10 +796,10 @@ namespace GALDALOR.Instruments.Common
 				return;
 
 			// Make all the pens take on zero width
-			double Angle = -Math.Atan2(g.Transform.Elements[1], g.Transform.Elements[0]);
+			Matrix m = g.Transform;
+			double Angle = -Math.Atan2(m.Elements[1], m.Elements[0]);
 			float penWidthX, penWidthY;
 			
-			Matrix m = g.Transform;
 			// Undoes that rotation, so transforming the unit vector (1,1) gives the pure X and Y
 			// scale. Their inverses shrink the pens back to about one device pixel, or two for the
 			// thick styles, whatever the local scale is.
@@ -795,6 +808,7 @@ namespace GALDALOR.Instruments.Common
 			PointF[] pts = new PointF[1];
 			pts[0] = new PointF(1,1);
 			m.TransformVectors(pts);
+			m.Dispose();
 			penWidthX = 1.0f / pts[0].X;
 			// A zero scale on either axis makes this divide by zero and gives an infinite pen
 			// width.
@@ -881,6 +895,7 @@ namespace GALDALOR.Instruments.Common
 			// Restores the parent transform. Without this, every later shape would be drawn
 			// through this shape's rotation, scale and shear as well.
 			g.Transform = m;
+			m.Dispose();
 		}
 
 		protected void OnImageChanged(object sender, EventArgs e)
@@ -912,6 +927,7 @@ namespace GALDALOR.Instruments.Common
 
 			// The path is rebuilt whenever the points change, because the clamped-texture fill
 			// clips to it.
+			if (path != null) path.Dispose();
 			path = new GraphicsPath();
 			path.AddLines (_points);
 		}		

@@ -25,6 +25,7 @@ namespace GALDALOR.Instruments.Common.Tests
 		{
 			TestGauge gauge = TestGauge.Create();
 			Paint(gauge);
+			Bitmap first = gauge._staticBitmap;
 			Paint(gauge);
 			Assert.Equal(1, gauge.StaticPaints);
 			Assert.Equal(2, gauge.DynamicPaints);
@@ -34,6 +35,8 @@ namespace GALDALOR.Instruments.Common.Tests
 			((IBaseControl)gauge).StaticUpdate();
 			Paint(gauge);
 			Assert.Equal(2, gauge.StaticPaints);
+			// The rebuilt layer releases the bitmap it replaces.
+			Assert.Throws<ArgumentException>(() => first.Width);
 			gauge.Size = new Size(120, 80);
 			Paint(gauge);
 			Assert.Equal(3, gauge.StaticPaints);
@@ -59,8 +62,9 @@ namespace GALDALOR.Instruments.Common.Tests
 		[Fact]
 		public void RefreshRateRunsTheTimerThatTurnsPendingUpdatesIntoOneRepaint()
 		{
+			// The timer runs at the default rate without RefreshRate being set.
 			TestGauge idle = TestGauge.Create();
-			Assert.Equal(0, PaintsAfterUpdates(idle));
+			Assert.Equal(1, PaintsAfterUpdates(idle));
 
 			TestGauge gauge = TestGauge.Create();
 			gauge.RefreshRate = 0;
@@ -70,6 +74,8 @@ namespace GALDALOR.Instruments.Common.Tests
 			Assert.Equal(20, gauge.RefreshRate);
 			Assert.Equal(50, gauge._updateTimer.Interval);
 			Assert.Equal(1, PaintsAfterUpdates(gauge));
+			// Closing the form disposed the gauge, and its timer with it.
+			Assert.False(gauge._updateTimer.Enabled);
 		}
 
 		[Fact]
