@@ -175,8 +175,9 @@ namespace GALDALOR.Instruments.Common
 			if (drawString != null)
 			{
 				SizeF drawSize = e.Graphics.MeasureString(drawString, Font);
-				e.Graphics.DrawString(drawString, Font, new SolidBrush(ForeColor),
-					(client.Width - drawSize.Width)/2, (client.Height - drawSize.Height)/2);
+				using(SolidBrush textBrush = new SolidBrush(ForeColor))
+					e.Graphics.DrawString(drawString, Font, textBrush,
+						(client.Width - drawSize.Width)/2, (client.Height - drawSize.Height)/2);
 			}
 		}
 

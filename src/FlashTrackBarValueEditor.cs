@@ -28,8 +28,10 @@ namespace GALDALOR.Instruments.Common
 					_flashTrackBar = new FlashTrackBar();
 					_flashTrackBar._value = value;
 					cont = context;
-					//Let the instance configure the track bar for this property
-					((IFlashTrackInfo)context.Instance).Configure( context.PropertyDescriptor.Name , _flashTrackBar);
+					//Let the instance configure the track bar for this property; with several
+					//components selected the grid passes them as an array, and the first one does.
+					object instance = (context.Instance is object[]) ? ((object[])context.Instance)[0] : context.Instance;
+					((IFlashTrackInfo)instance).Configure( context.PropertyDescriptor.Name , _flashTrackBar);
 
 					_flashTrackBar.ValueChanged+=new EventHandler(OnTrackValueChanged);
 
@@ -92,6 +94,7 @@ namespace GALDALOR.Instruments.Common
 							value = (long)_flashTrackBar.Value;
 							break;
 					}
+					_flashTrackBar.Dispose();
 				}
 			}
 			return value;
@@ -108,22 +111,22 @@ namespace GALDALOR.Instruments.Common
 		}
 
 		/// <summary>
-		/// Writes every slider movement straight to the property through reflection, so the control
-		/// updates while the user drags. Short and long are not handled here and update only when
-		/// the drop-down closes.
+		/// Writes every slider movement straight to the property through its descriptor, so the
+		/// control updates while the user drags and a designer records the change. Short and long
+		/// are not handled here and update only when the drop-down closes.
 		/// </summary>
 		private void OnTrackValueChanged(object sender, EventArgs e)
 		{
 			//Get the value of the property associated with the insident.
-			PropertyInfo pi = cont.Instance.GetType().GetProperty( cont.PropertyDescriptor.Name);
-			if(pi.GetValue(cont.Instance,null) is int)
-				pi.SetValue(cont.Instance, (int) _flashTrackBar.Value, null);
-			else if(pi.GetValue(cont.Instance,null) is float)
-				pi.SetValue(cont.Instance, (float) _flashTrackBar.Value, null);
-			else if(pi.GetValue(cont.Instance,null) is double)
-				pi.SetValue(cont.Instance, (double) _flashTrackBar.Value, null);
-			else if(pi.GetValue(cont.Instance,null) is byte)
-				pi.SetValue(cont.Instance, (byte) _flashTrackBar.Value, null);
+			PropertyDescriptor pd = cont.PropertyDescriptor;
+			if(pd.GetValue(cont.Instance) is int)
+				pd.SetValue(cont.Instance, (int) _flashTrackBar.Value);
+			else if(pd.GetValue(cont.Instance) is float)
+				pd.SetValue(cont.Instance, (float) _flashTrackBar.Value);
+			else if(pd.GetValue(cont.Instance) is double)
+				pd.SetValue(cont.Instance, (double) _flashTrackBar.Value);
+			else if(pd.GetValue(cont.Instance) is byte)
+				pd.SetValue(cont.Instance, (byte) _flashTrackBar.Value);
 
 			// A null sender is treated as a request to close the drop-down.
 			if(_edSvc!=null && sender == null)

@@ -39,12 +39,13 @@ namespace GALDALOR.Instruments.Common
 					}
 					//actually drop the custom list box
 					edSvc.DropDownControl(editorControl);
-					// Covers both choosing "[none]" (0) and closing without a selection (-1).
-					if (editorControl.SelectedIndex <= 0)
+					// Choosing "[none]" (0) clears the picture; closing without a selection (-1)
+					// keeps the value as it was.
+					if (editorControl.SelectedIndex == 0)
 					{
 						value = "[none]";
 					}
-					else
+					else if (editorControl.SelectedIndex > 0)
 					{
 						value = editorControl.Items[editorControl.SelectedIndex];
 					}

@@ -97,7 +97,7 @@ namespace GALDALOR.Instruments.Common
         // Required 
         public override bool Equals(System.Object obj)
         {
-            return this.fpoint.Equals(obj);
+            return obj is PointFF && this.fpoint.Equals(((PointFF)obj).fpoint);
         }
 
         public override int GetHashCode()
@@ -149,9 +149,10 @@ namespace GALDALOR.Instruments.Common
 
             if(destinationType == typeof(System.String))
             {
-                // G3 keeps three significant digits in the current culture: 12.345 shows as "12.3"
-                // and 1234.5 as "1.23E+03". Text edits can therefore round the value.
-                return ((PointFF)value).X.ToString("G3") + ", " + ((PointFF)value).Y.ToString("G3");
+                // G3 keeps three significant digits: 12.345 shows as "12.3" and 1234.5 as
+                // "1.23E+03". Text edits can therefore round the value. The invariant culture keeps
+                // the decimal point apart from the comma between the values.
+                return ((PointFF)value).X.ToString("G3", CultureInfo.InvariantCulture) + ", " + ((PointFF)value).Y.ToString("G3", CultureInfo.InvariantCulture);
             }
 
             return base.ConvertTo(context, culture, value, destinationType);
@@ -176,7 +177,7 @@ namespace GALDALOR.Instruments.Common
                 String[] ss = s.Split( new char[] {','} );
                 // Expects "x, y", for example "1.5, -2" gives (1.5, -2). Parts after the second
                 // are ignored, and text without a comma throws.
-                return new PointFF(float.Parse(ss[0]), float.Parse(ss[1]));
+                return new PointFF(float.Parse(ss[0], CultureInfo.InvariantCulture), float.Parse(ss[1], CultureInfo.InvariantCulture));
             }
             return base.ConvertFrom(context, culture, value);
         }

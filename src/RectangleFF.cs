@@ -130,7 +130,7 @@ namespace GALDALOR.Instruments.Common
 		/// <summary>
 		/// Overload for System.Drawing.RectangleF function
 		/// </summary>
-		public override bool Equals(object obj) { return m_Value.Equals(obj);}
+		public override bool Equals(object obj) { return obj is RectangleFF && m_Value.Equals(((RectangleFF)obj).m_Value);}
 
 		/// <summary>
 		/// Overload for System.Drawing.RectangleF function
@@ -228,11 +228,11 @@ namespace GALDALOR.Instruments.Common
 			if(destinationType == typeof(string))
 			{
 				// The text uses the same comma-separated order of X, Y, Width and Height that
-				// ConvertFrom splits on.
-				return ((RectangleFF) value).X.ToString("G3") + ", " +
-					((RectangleFF) value).Y.ToString("G3") + ", " +
-					((RectangleFF) value).Width.ToString("G3") + ", " +
-					((RectangleFF) value).Height.ToString("G3");
+				// ConvertFrom splits on, with invariant decimal points.
+				return ((RectangleFF) value).X.ToString("G3", System.Globalization.CultureInfo.InvariantCulture) + ", " +
+					((RectangleFF) value).Y.ToString("G3", System.Globalization.CultureInfo.InvariantCulture) + ", " +
+					((RectangleFF) value).Width.ToString("G3", System.Globalization.CultureInfo.InvariantCulture) + ", " +
+					((RectangleFF) value).Height.ToString("G3", System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return base.ConvertTo (context,culture, value, destinationType);
@@ -258,9 +258,10 @@ namespace GALDALOR.Instruments.Common
 				string s = (string) value;
 				string[] sp = s.Split(',');
 
-				// float.Parse uses the current culture, and a part that cannot be parsed throws a
-				// FormatException.
-				return new RectangleFF(float.Parse(sp[0]),float.Parse(sp[1]),float.Parse(sp[2]),float.Parse(sp[3]));
+				// float.Parse uses the invariant culture, as ConvertTo does, and a part that cannot
+				// be parsed throws a FormatException.
+				System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+				return new RectangleFF(float.Parse(sp[0],invariant),float.Parse(sp[1],invariant),float.Parse(sp[2],invariant),float.Parse(sp[3],invariant));
 			}
 
 			return base.ConvertFrom(context,culture,value);

@@ -291,7 +291,8 @@ namespace GALDALOR.Instruments.Common
 			if (yval>ClientRectangle.Height-2)yval=ClientRectangle.Height-2;
 			cursor.X = xval;
 			cursor.Y = yval;
-			m_BoxBrush = new SolidBrush(Color.Black);
+			if (m_BoxBrush == null)
+				m_BoxBrush = new SolidBrush(Color.Black);
 			String cstring = Text;
 			String drawString = null;
 			RectangleF drawRect = new RectangleF();
@@ -322,10 +323,11 @@ namespace GALDALOR.Instruments.Common
 			e.Graphics.Flush();
 			if (drawString != null && drawString.Length > 0)
 			{
-				e.Graphics.DrawString(drawString,
-					this.Font,
-					new System.Drawing.SolidBrush(ForeColor), 
-					drawRect );
+				using(System.Drawing.SolidBrush textBrush = new System.Drawing.SolidBrush(ForeColor))
+					e.Graphics.DrawString(drawString,
+						this.Font,
+						textBrush, 
+						drawRect );
 			}
 		}
 

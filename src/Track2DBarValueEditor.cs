@@ -26,17 +26,21 @@ namespace GALDALOR.Instruments.Common
 				{
 					control = new Track2DBar();
 					cont = context;
-					((ITrack2DBarInfo)context.Instance).Configure(context.PropertyDescriptor.Name, control);
+					// With several components selected the grid passes them as an array; the first one
+					// configures the control.
+					object instance = (context.Instance is object[]) ? ((object[])context.Instance)[0] : context.Instance;
+					((ITrack2DBarInfo)instance).Configure(context.PropertyDescriptor.Name, control);
 
 					control.ValueChanged += new EventHandler(OnValueChanged);
 					control.ShowValue = true;
 					control.Value = (PointFF)value;
 
 					edSvc.DropDownControl(control);
+					control.Dispose();
 				}
 			}
-			// Edits reach the component through OnValueChanged, which sets the property by
-			// reflection.
+			// Edits reach the component through OnValueChanged, which sets the property through
+			// its descriptor.
 			return value;
 		}
 
@@ -50,8 +54,9 @@ namespace GALDALOR.Instruments.Common
 
 		private void OnValueChanged(object sender, EventArgs e)
 		{
-			PropertyInfo pi = cont.Instance.GetType().GetProperty(cont.PropertyDescriptor.Name);
-			pi.SetValue(cont.Instance, control.Value, null);
+			// Through the descriptor, so a designer records the change and several selected
+			// components all take it.
+			cont.PropertyDescriptor.SetValue(cont.Instance, control.Value);
 
 			// A null sender closes the drop-down after the value is applied.
 			if (edSvc != null && sender == null)

@@ -361,7 +361,8 @@ namespace GALDALOR.Instruments.Common
             trackrect.X = wx;
             trackrect.Y = wy;
 
-            this.trackPen = new Pen(Color.Black);
+            if(this.trackPen == null)
+                this.trackPen = new Pen(Color.Black);
 
             string msg = this.Text;
             string s = null;
@@ -394,7 +395,8 @@ namespace GALDALOR.Instruments.Common
     
             // draw the string
             if(s != null && s.Length>0)
-                e.Graphics.DrawString(s, this.Font, new SolidBrush(ForeColor), stringrect);
+                using(SolidBrush textBrush = new SolidBrush(ForeColor))
+                    e.Graphics.DrawString(s, this.Font, textBrush, stringrect);
         }
 
         protected override void OnTextChanged(EventArgs e)

@@ -31,7 +31,10 @@ namespace GALDALOR.Instruments.Common
 				
 					control = new TrackRectangleFF();
 					cont = context;
-					((ITrackRectangleFFInfo)context.Instance).Configure(context.PropertyDescriptor.Name , control);
+					// With several components selected the grid passes them as an array; the first one
+					// configures the control.
+					object instance = (context.Instance is object[]) ? ((object[])context.Instance)[0] : context.Instance;
+					((ITrackRectangleFFInfo)instance).Configure(context.PropertyDescriptor.Name , control);
 
 					control.ValueChanged += new EventHandler(OnValueChanged);
 					control.ShowValue = true;
@@ -41,10 +44,11 @@ namespace GALDALOR.Instruments.Common
 					control.Value = (RectangleFF)value;
 
 					edSvc.DropDownControl(control);
+					control.Dispose();
 				}
 			}
 			// The original value is returned. Edits reach the component only through
-			// OnValueChanged, which sets the property by reflection.
+			// OnValueChanged, which sets the property through its descriptor.
 			return value;
 		}
 
@@ -59,10 +63,9 @@ namespace GALDALOR.Instruments.Common
 		
 		private void OnValueChanged(object sender, EventArgs e) 
 		{
-			// The property is looked up by its descriptor name on the runtime type, so it must be
-			// a public instance property with that name.
-			PropertyInfo pi = cont.Instance.GetType().GetProperty(cont.PropertyDescriptor.Name);
-			pi.SetValue(cont.Instance , control.Value , null);
+			// Through the descriptor, so a designer records the change and several selected
+			// components all take it.
+			cont.PropertyDescriptor.SetValue(cont.Instance, control.Value);
 
 			// A null sender closes the drop-down after the value is applied.
 			if (edSvc != null && sender == null) 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Drawing.Design;
@@ -14,7 +15,7 @@ namespace GALDALOR.Instruments.Common.Tests
 	/// The caller's part for the value editors: an object whose properties the editors set up
 	/// and write.
 	/// </summary>
-	public class Edited : IFlashTrackInfo, ITrackRectangleFFInfo
+	public class Edited : Component, IFlashTrackInfo, ITrackRectangleFFInfo
 	{
 		public int Int { get; set; }
 		public double Double { get; set; }
@@ -62,6 +63,10 @@ namespace GALDALOR.Instruments.Common.Tests
 			svc.OnDropDown = delegate(Control bar) { TestEditorService.Mouse(bar, "OnMouseDown", 40, 5); };
 			Assert.Equal(3m, new FlashTrackBarValueEditor().EditValue(svc, svc, 3m));
 			Assert.Equal(5, new FlashTrackBarValueEditor().EditValue(null, svc, 5));
+			// With several components selected the grid passes them as an array.
+			TestEditorService many = new TestEditorService(new Edited(), "Double");
+			many.Instance = new object[] { new Edited(), new Edited() };
+			Assert.Equal(4.0, new FlashTrackBarValueEditor().EditValue(many, many, 4.0));
 		}
 
 		[Fact]
@@ -108,6 +113,27 @@ namespace GALDALOR.Instruments.Common.Tests
 		}
 
 		[Fact]
+		public void TrackRectangleEditsReachTheDesigner()
+		{
+			TestGauge.CloseMessageBoxesOnThisThread();
+			IDesignerHost host = (IDesignerHost)new DesignSurface(typeof(UserControl)).GetService(typeof(IDesignerHost));
+			Edited edited = new Edited();
+			host.Container.Add(edited);
+			string changed = null;
+			((IComponentChangeService)host.GetService(typeof(IComponentChangeService))).ComponentChanged +=
+				delegate(object sender, ComponentChangedEventArgs e) { changed = e.Member.Name; };
+			TestEditorService svc = new TestEditorService(edited, "Area");
+			svc.OnDropDown = delegate(Control bar)
+			{
+				TestEditorService.Mouse(bar, "OnMouseDown", 25, 75);
+				TestEditorService.Mouse(bar, "OnMouseMove", 75, 25);
+				TestEditorService.Mouse(bar, "OnMouseUp", 75, 25);
+			};
+			new TrackRectangleFFValueEditor().EditValue(svc, svc, edited.Area);
+			Assert.Equal("Area", changed);
+		}
+
+		[Fact]
 		public void IconDropDownListsTheCollectionAndReturnsTheChoice()
 		{
 			TestGauge gauge = TestGauge.Create();
@@ -129,8 +155,9 @@ namespace GALDALOR.Instruments.Common.Tests
 			Assert.True(svc.Closed);
 			choice = 0;
 			Assert.Equal("[none]", editor.EditValue(svc, svc, "Image"));
+			// Closing the list without a choice keeps the picture.
 			choice = -1;
-			Assert.Equal("[none]", editor.EditValue(svc, svc, "Image"));
+			Assert.Equal("Image", editor.EditValue(svc, svc, "Image"));
 		}
 
 		[Fact]
@@ -179,6 +206,19 @@ namespace GALDALOR.Instruments.Common.Tests
 			Assert.Equal("1, -2, 3, 4", rects.ConvertTo(new RectangleFF(1, -2, 3, 4), typeof(string)));
 			Assert.Equal(new RectangleF(1, -2, 3, 4), (RectangleF)(RectangleFF)rects.ConvertFrom("1, -2, 3, 4"));
 			Assert.ThrowsAny<Exception>(() => rects.ConvertFrom("1, 2, 3"));
+
+			// Equal values compare equal, and the text reads back where the decimal mark is a comma.
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(new PointFF(1.5f, -2), points.ConvertFrom(points.ConvertToString(new PointFF(1.5f, -2))));
+				Assert.Equal(new RectangleFF(1.5f, -2, 3, 4), rects.ConvertFrom(rects.ConvertToString(new RectangleFF(1.5f, -2, 3, 4))));
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
 
 			XMLDataConverter data = new XMLDataConverter();
 			Assert.True(data.CanConvertFrom(typeof(string)));
