@@ -27,6 +27,7 @@ namespace GALDALOR.Instruments.Common
 			frm.Control = ctrl;
 			ctrl.ConfigureDialog(frm);
 			frm.ShowDialog();
+			frm.Dispose();
 		}
 
 		internal void DirtyPropertyChanged(object sender, EventArgs evnt)

@@ -401,16 +401,18 @@ namespace GALDALOR.Instruments.Common
         /// </summary>
         public ImageObject Create()
         {
-            OpenFileDialog ofd = new OpenFileDialog();
-            ofd.CheckFileExists = true;
-            ofd.Multiselect = false;
-            ofd.InitialDirectory = "c:\\" ;
-            ofd.Filter = "All files (*.*)|*.*";
-            ofd.FilterIndex = 1 ;
-            ofd.RestoreDirectory = true ;
+            using(OpenFileDialog ofd = new OpenFileDialog())
+            {
+                ofd.CheckFileExists = true;
+                ofd.Multiselect = false;
+                ofd.InitialDirectory = "c:\\" ;
+                ofd.Filter = "All files (*.*)|*.*";
+                ofd.FilterIndex = 1 ;
+                ofd.RestoreDirectory = true ;
 
-            if(ofd.ShowDialog() == DialogResult.OK)
-                return this.AddImage( ofd.FileName );
+                if(ofd.ShowDialog() == DialogResult.OK)
+                    return this.AddImage( ofd.FileName );
+            }
             return null;
         }
         public ImageObject AddImage( string filename )

@@ -155,8 +155,8 @@ namespace GALDALOR.Instruments.Common
 		/// </summary>
 		/// <returns></returns>
 		private bool ShouldSerializeImage(){
-			// The designer persists a local image only when no collection entry is selected.
-			if (m_Image != null && m_Index == STR_NONE)
+			// The designer persists any local image, since it is shown before a collection entry.
+			if (m_Image != null)
 			{
 				return true;
 			}
@@ -366,7 +366,8 @@ namespace GALDALOR.Instruments.Common
 		#region IDisposable Members
 
 		/// <summary>
-		/// Only the local image is disposed. Collection images belong to the collection.
+		/// Only the local image is disposed. Collection images belong to the collection, and the
+		/// selected entry stops sending its updates here.
 		/// </summary>
 		public void Dispose()
 		{
@@ -375,6 +376,14 @@ namespace GALDALOR.Instruments.Common
 				m_Image.Dispose();
 				m_Image=null;
 			}
+			try
+			{
+				if (m_Index != STR_NONE)
+					((IUsesImages)m_Control).Images[m_Index].Updated -= new System.EventHandler(this.ImageUpdated);
+			}
+			catch
+			{}
+			base.Dispose();
 		}
 
 		#endregion

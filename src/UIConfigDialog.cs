@@ -420,7 +420,7 @@ namespace GALDALOR.Instruments.Common
                 IBaseObject ibo = (IBaseObject)e.Node.Tag;
 
                 // Lose Focus of previous object
-                if( this.baseobject != null && this.baseobject == ibo)
+                if( this.baseobject != null && this.baseobject != ibo)
                 {
                     this.baseobject.TreeLostFocus();
                     this.baseobject = null;
@@ -526,8 +526,8 @@ namespace GALDALOR.Instruments.Common
                     {
                         this.treenode.Remove();
                         this.treenode = tn;
-                        // The neighbour's tag must be an IBaseObject or null for this cast.
-                        this.baseobject = (tn == null)? null:(IBaseObject)tn.Tag;
+                        // A neighbour whose tag is not an IBaseObject leaves no cached object.
+                        this.baseobject = (tn == null)? null:tn.Tag as IBaseObject;
                     }
                     break;
                 }

@@ -42,7 +42,7 @@ namespace GALDALOR.Instruments.Common
 			// The converter returns the raw text unchanged. Any value passed in here must be an
 			// XMLDataType.
 			if (destinationType == typeof(string))
-				return ((XMLDataType)value).XMLData; 
+				return (value == null) ? "" : ((XMLDataType)value).XMLData; 
 		
 			return base.ConvertTo (context, culture, value, destinationType);
 		}

@@ -207,7 +207,8 @@ namespace GALDALOR.Instruments.Common
 			}
 			else
 			{
-				xwriter.WriteAttributeString(Name , Value.ToString());
+				// Floating-point values are written in round-trip form, so they read back exactly.
+				xwriter.WriteAttributeString(Name , (Value is float || Value is double) ? ((IFormattable)Value).ToString("R", null) : Value.ToString());
 			}
 		}
 
@@ -286,7 +287,7 @@ namespace GALDALOR.Instruments.Common
 			{
 				try
 				{
-					xwriter.WriteAttributeString(Name , Value.ToString());
+					xwriter.WriteAttributeString(Name , (Value is float || Value is double) ? ((IFormattable)Value).ToString("R", null) : Value.ToString());
 				}
 				catch(Exception e)
 				{
@@ -447,8 +448,8 @@ namespace GALDALOR.Instruments.Common
 
 				try
 				{
-					// Only the first descendant element with this name is used, at any depth.
-					root = (XmlElement)root.GetElementsByTagName(Name)[0];
+					// Only the first child element with this name is used, not one nested deeper.
+					root = root[Name];
 
 					string fname = "Arial";
 					GetValue("Name" , ref fname , "Arial");
@@ -506,7 +507,7 @@ namespace GALDALOR.Instruments.Common
 				try
 				{
 
-					root = (XmlElement)root.GetElementsByTagName(Name)[0];
+					root = root[Name];
 
 					float valX = Default.X;
 					GetValue("X" , ref valX , Default.X);
@@ -541,7 +542,7 @@ namespace GALDALOR.Instruments.Common
 				XmlElement sroot = root;
 				try
 				{	
-					root = (XmlElement)root.GetElementsByTagName(Name)[0];
+					root = root[Name];
 
 					float valX = Default.X;
 					GetValue("X" , ref valX , Default.X);
@@ -578,13 +579,13 @@ namespace GALDALOR.Instruments.Common
 				XmlElement sroot = root;
 				try
 				{
-					root = (XmlElement)root.GetElementsByTagName(Name)[0];
+					root = root[Name];
 					long size = 0;
 					GetValue("Size" , ref size , 0);
 					if(size > 0) 
 					{
                     
-						root = (XmlElement)root.GetElementsByTagName("Base64")[0];
+						root = root["Base64"];
 						// The buffer is larger than needed. Only size bytes are decoded and passed
 						// to the image stream.
 						byte[] bytes = new Byte[size + 10];
@@ -648,7 +649,7 @@ namespace GALDALOR.Instruments.Common
 				XmlElement sroot = root;
 				try
 				{
-					root = (XmlElement)root.GetElementsByTagName(Name)[0];
+					root = root[Name];
 					IBaseObject ibo = (IBaseObject)Value; 
 					ibo.ReadXML(this);
 				
@@ -662,6 +663,13 @@ namespace GALDALOR.Instruments.Common
 			{
 				try
 				{
+					// A font is written as a child element, so it is read through the Font overload.
+					if(Value is Font)
+					{
+						Font font = null;
+						GetValue(Name , ref font , null);
+						if(font != null) return font;
+					}
 					string sval = root.Attributes[Name].Value;
 					if(sval == null) 
 					{

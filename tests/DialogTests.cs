@@ -167,6 +167,31 @@ namespace GALDALOR.Instruments.Common.Tests
 			Assert.Equal(1, images.Count);
 		}
 
+		/// <summary>A caption that counts the dialog's focus calls.</summary>
+		private class FocusCaption : Caption
+		{
+			public int Lost;
+			protected override void TreeLostFocus() { Lost++; }
+		}
+
+		[Fact]
+		public void SelectionMovesFocusAndDeleteBesideAPlainNodeKeepsWorking()
+		{
+			TestGauge gauge = TestGauge.Create();
+			FocusCaption a = new FocusCaption(), b = new FocusCaption();
+			gauge.Captions.Add(a);
+			gauge.Captions.Add(b);
+			UIConfigDialog dlg = new UIConfigDialog(gauge);
+			dlg.AddObject("plain", "Notes", dlg.AddObject(gauge.Captions));
+			Select(dlg, 0, 0);
+			Select(dlg, 0, 1);
+			Assert.Equal(1, a.Lost);
+			Assert.Equal(0, b.Lost);
+			Click(dlg, "Delete");
+			Assert.Single(gauge.Captions);
+			Assert.Equal("Notes", Tree(dlg).Nodes[0].Nodes[1].Text);
+		}
+
 		/// <summary>
 		/// Cancelling the file dialog of "Insert New" under Images means no new image.
 		/// </summary>

@@ -105,6 +105,27 @@ namespace GALDALOR.Instruments.Common.Tests
 		}
 
 		[Fact]
+		public void AChildsOwnElementsDoNotHideALaterValueOfTheSameName()
+		{
+			TestGauge gauge = TestGauge.Create();
+			Caption inner = gauge.Captions.Create();
+			inner.Text = "inner";
+			inner.Font = new Font("Arial", 8f);
+			Caption top = new Caption();
+			top.Text = "top";
+			XMLPersist xml = new XMLPersist(XMLMode.StringWrite, "");
+			xml.AddValue("Captions", gauge.Captions);
+			xml.AddValue("Caption1", top);
+			xml.AddValue("Font", new Font("Arial", 12f));
+			xml.Close();
+			XMLPersist read = new XMLPersist(XMLMode.StringRead, xml.DataString);
+			Caption caption = new Caption();
+			read.GetValue("Caption1", (object)caption);
+			Assert.Equal("top", caption.Text);
+			Assert.Equal(12f, ((Font)read.GetValue("Font", (object)new Font("Arial", 10f))).Size);
+		}
+
+		[Fact]
 		public void AnAttributeAfterAChildElementIsRefused()
 		{
 			TestGauge.CloseMessageBoxesOnThisThread();
