@@ -97,7 +97,13 @@ namespace GALDALOR.Instruments.Common.Tests
 		[Fact]
 		public void LeftwardDownwardDragOnTrackRectangleIsNormalised()
 		{
+			TestGauge.CloseMessageBoxesOnThisThread();
+			IDesignerHost host = (IDesignerHost)new DesignSurface(typeof(UserControl)).GetService(typeof(IDesignerHost));
 			Edited edited = new Edited();
+			host.Container.Add(edited);
+			string changed = null;
+			((IComponentChangeService)host.GetService(typeof(IComponentChangeService))).ComponentChanged +=
+				delegate(object sender, ComponentChangedEventArgs e) { changed = e.Member.Name; };
 			RectangleFF original = edited.Area;
 			TestEditorService svc = new TestEditorService(edited, "Area");
 			svc.OnDropDown = delegate(Control bar)
@@ -110,26 +116,7 @@ namespace GALDALOR.Instruments.Common.Tests
 			// Pixels (75, 25) to (25, 75) are (7.5, 7.5) to (2.5, 2.5) with Y up.
 			Assert.Equal(new RectangleF(2.5f, 2.5f, 5, 5), (RectangleF)edited.Area);
 			Assert.True(svc.Closed);
-		}
-
-		[Fact]
-		public void TrackRectangleEditsReachTheDesigner()
-		{
-			TestGauge.CloseMessageBoxesOnThisThread();
-			IDesignerHost host = (IDesignerHost)new DesignSurface(typeof(UserControl)).GetService(typeof(IDesignerHost));
-			Edited edited = new Edited();
-			host.Container.Add(edited);
-			string changed = null;
-			((IComponentChangeService)host.GetService(typeof(IComponentChangeService))).ComponentChanged +=
-				delegate(object sender, ComponentChangedEventArgs e) { changed = e.Member.Name; };
-			TestEditorService svc = new TestEditorService(edited, "Area");
-			svc.OnDropDown = delegate(Control bar)
-			{
-				TestEditorService.Mouse(bar, "OnMouseDown", 25, 75);
-				TestEditorService.Mouse(bar, "OnMouseMove", 75, 25);
-				TestEditorService.Mouse(bar, "OnMouseUp", 75, 25);
-			};
-			new TrackRectangleFFValueEditor().EditValue(svc, svc, edited.Area);
+			// The edit reached the designer as a change of the property.
 			Assert.Equal("Area", changed);
 		}
 
