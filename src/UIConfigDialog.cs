@@ -14,15 +14,15 @@ namespace GALDALOR.Instruments.Common
         private System.Windows.Forms.ToolBarButton Copy2;
         private System.Windows.Forms.ToolBarButton Paste2;
         private System.Windows.Forms.ToolBarButton Cut2;
-        private System.Windows.Forms.ToolBarButton Reorder2;
-        private System.Windows.Forms.ToolBarButton Reorder4;
-        private System.Windows.Forms.ToolBarButton Delete;
-        private System.Windows.Forms.ToolBarButton Delete2;
         private System.Windows.Forms.ToolBarButton Cut3;
         private System.Windows.Forms.ToolBarButton Copy3;
+        private System.Windows.Forms.ToolBarButton Insert3;
+        private System.Windows.Forms.ToolBarButton Delete2;
         private System.Windows.Forms.ToolBarButton Paste3;
         private System.Windows.Forms.ToolBarButton Delete3;
         private System.Windows.Forms.ToolBarButton Insert;
+        private System.Windows.Forms.ToolBarButton Reorder2;
+        private System.Windows.Forms.ToolBarButton Reorder4;
         private System.Windows.Forms.ToolBarButton Reorder3;
         private System.Windows.Forms.ToolBarButton Reorder5;
         private System.Windows.Forms.Button Cancel;
@@ -75,15 +75,15 @@ namespace GALDALOR.Instruments.Common
             this.contextMenu1 = new System.Windows.Forms.ContextMenu();
             this.Reset = new System.Windows.Forms.MenuItem();
             this.Cut2 = new System.Windows.Forms.ToolBarButton();
-            this.Delete = new System.Windows.Forms.ToolBarButton();
+            this.Insert3 = new System.Windows.Forms.ToolBarButton();
             this.Delete2 = new System.Windows.Forms.ToolBarButton();
-            this.Reorder2 = new System.Windows.Forms.ToolBarButton();
-            this.Reorder4 = new System.Windows.Forms.ToolBarButton();
             this.Cut3 = new System.Windows.Forms.ToolBarButton();
             this.Copy3 = new System.Windows.Forms.ToolBarButton();
             this.Paste3 = new System.Windows.Forms.ToolBarButton();
             this.Delete3 = new System.Windows.Forms.ToolBarButton();
             this.Insert = new System.Windows.Forms.ToolBarButton();
+            this.Reorder2 = new System.Windows.Forms.ToolBarButton();
+            this.Reorder4 = new System.Windows.Forms.ToolBarButton();
             this.Cancel = new System.Windows.Forms.Button();
             this.Tree = new System.Windows.Forms.TreeView();
             this.OK = new System.Windows.Forms.Button();
@@ -126,9 +126,7 @@ namespace GALDALOR.Instruments.Common
             // 
             // contextMenu1
             // 
-            System.Windows.Forms.Menu.MenuItemCollection tempItemCollection = this.contextMenu1.MenuItems;
-            System.Windows.Forms.MenuItem[] tempItemArray = new System.Windows.Forms.MenuItem[1] { this.Reset };
-            tempItemCollection.AddRange(tempItemArray);
+            this.contextMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] { this.Reset });
             this.Reset.Index = 0;
             this.Reset.Text = "Reset";
             this.Reset.Click += new System.EventHandler(this.Reset_Click);
@@ -138,50 +136,50 @@ namespace GALDALOR.Instruments.Common
             this.Cut2.ImageIndex = 0;
             this.Cut2.ToolTipText = "Cut";
             // 
-            // Delete
+            // Insert3
             // 
-            this.Delete.ImageIndex = 5;
-            this.Delete.ToolTipText = "Insert New";
+            this.Insert3.ImageIndex = 5;
+            this.Insert3.ToolTipText = "Insert New";
             // 
             // Delete2
             // 
             this.Delete2.ImageIndex = 3;
             this.Delete2.ToolTipText = "Delete";
             // 
-            // Reorder2
-            // 
-            this.Reorder2.ImageIndex = 3;
-            this.Reorder2.ToolTipText = "Cut";
-            // 
-            // Reorder4
-            // 
-            this.Reorder4.ImageIndex = 1;
-            this.Reorder4.ToolTipText = "Copy";
-            // 
             // Cut3
             // 
-            this.Cut3.ImageIndex = 2;
-            this.Cut3.ToolTipText = "Paste";
+            this.Cut3.ImageIndex = 3;
+            this.Cut3.ToolTipText = "Cut";
             // 
             // Copy3
             // 
-            this.Copy3.ImageIndex = 0;
-            this.Copy3.ToolTipText = "Delete";
+            this.Copy3.ImageIndex = 1;
+            this.Copy3.ToolTipText = "Copy";
             // 
             // Paste3
             // 
-            this.Paste3.ImageIndex = 6;
-            this.Paste3.ToolTipText = "Insert New";
+            this.Paste3.ImageIndex = 2;
+            this.Paste3.ToolTipText = "Paste";
             // 
             // Delete3
             // 
-            this.Delete3.ImageIndex = 7;
-            this.Delete3.ToolTipText = "Reorder Up";
+            this.Delete3.ImageIndex = 0;
+            this.Delete3.ToolTipText = "Delete";
             // 
             // Insert
             // 
-            this.Insert.ImageIndex = 8;
-            this.Insert.ToolTipText = "Reorder Down";
+            this.Insert.ImageIndex = 6;
+            this.Insert.ToolTipText = "Insert New";
+            // 
+            // Reorder2
+            // 
+            this.Reorder2.ImageIndex = 7;
+            this.Reorder2.ToolTipText = "Reorder Up";
+            // 
+            // Reorder4
+            // 
+            this.Reorder4.ImageIndex = 8;
+            this.Reorder4.ToolTipText = "Reorder Down";
             // 
             // Cancel
             // 
@@ -223,13 +221,13 @@ namespace GALDALOR.Instruments.Common
             // 
             this.toolBar1.AutoSize = false;
             this.toolBar1.Buttons.AddRange(new System.Windows.Forms.ToolBarButton[] {
-																						 this.Reorder2,
-																						 this.Reorder4,
 																						 this.Cut3,
 																						 this.Copy3,
 																						 this.Paste3,
 																						 this.Delete3,
-																						 this.Insert
+																						 this.Insert,
+																						 this.Reorder2,
+																						 this.Reorder4
 																					 });
             this.toolBar1.ButtonSize = new System.Drawing.Size(23, 22);
             this.toolBar1.Divider = false;
@@ -428,29 +426,29 @@ namespace GALDALOR.Instruments.Common
                                                
                 if(ibo != null)
                 {
-                    this.Reorder4.Enabled   = ibo.CanCopy();
-                    this.Copy3.Enabled = ibo.CanDelete();
+                    this.Copy3.Enabled   = ibo.CanCopy();
+                    this.Delete3.Enabled = ibo.CanDelete();
                     // Cut puts the object on the clipboard and removes it, so it needs both
                     // rights.
-                    this.Reorder2.Enabled = (ibo.CanCopy() && ibo.CanDelete());
+                    this.Cut3.Enabled = (ibo.CanCopy() && ibo.CanDelete());
                     // Checked against the clipboard as it is at selection time. A later Copy or
                     // Cut changes this only when a node is selected again.
-                    this.Cut3.Enabled  = ibo.CanPaste(this.Clipboard);
-                    this.Paste3.Visible = ibo.UsesInsert();
+                    this.Paste3.Enabled  = ibo.CanPaste(this.Clipboard);
+                    this.Insert.Visible = ibo.UsesInsert();
                     
                     // The reorder buttons show only for reorderable objects and are enabled per
                     // direction.
                     if(ibo.CanReorder())
                     {
-                        this.Insert.Visible = true;
-                        this.Delete3.Visible = true;
-                        this.Insert.Enabled = ibo.CanReorderDown();
-                        this.Delete3.Enabled = ibo.CanReorderUp();
+                        this.Reorder4.Visible = true;
+                        this.Reorder2.Visible = true;
+                        this.Reorder4.Enabled = ibo.CanReorderDown();
+                        this.Reorder2.Enabled = ibo.CanReorderUp();
                     }
                     else
                     {
-                        this.Insert.Visible = false;
-                        this.Delete3.Visible = false;
+                        this.Reorder4.Visible = false;
+                        this.Reorder2.Visible = false;
                     }
 
                     // Focus is announced and the grid reloaded only when the object really
@@ -473,13 +471,13 @@ namespace GALDALOR.Instruments.Common
                     this.baseobject = null;
                 }
                
-                this.Reorder4.Enabled = false;
                 this.Copy3.Enabled = false;
-                this.Reorder2.Enabled = false;
+                this.Delete3.Enabled = false;
                 this.Cut3.Enabled = false;
-                this.Paste3.Visible = false;
+                this.Paste3.Enabled = false;
                 this.Insert.Visible = false;
-                this.Delete3.Visible    = false;
+                this.Reorder4.Visible = false;
+                this.Reorder2.Visible    = false;
                 this.PropertyGrid1.SelectedObject = e.Node.Tag;
             }
         }
