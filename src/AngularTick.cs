@@ -101,7 +101,7 @@ namespace GALDALOR.Instruments.Common
 			}
 			// The shape depends on width and radii, so it is rebuilt after the defaults are
 			// resolved.
-			InitX();
+			BuildOutline();
 		}
 
 		/// <summary>
@@ -168,7 +168,7 @@ namespace GALDALOR.Instruments.Common
 			info.GetValue("Font",ref _font,new Font("Arial",10F));			
 			// The loaded style, width and radii only take effect on the drawn shape once the
 			// outline is rebuilt.
-			InitX();
+			BuildOutline();
 		}
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace GALDALOR.Instruments.Common
 		/// and outer radius, pointing along +Y. Half-width is Width times the radial length; for
 		/// example Width 0.2 with radii 0.8 and 1.0 gives pWidth 0.04, so the tick is 0.08 wide.
 		/// </summary>
-		private void InitX()
+		private void BuildOutline()
 		{
 			float pWidth;
 			pWidth = _width * (_outerRadius - _innerRadius);
@@ -267,7 +267,7 @@ namespace GALDALOR.Instruments.Common
 			set
 			{
 				_style = value;
-				InitX();
+				BuildOutline();
 				StaticUpdate();
 			}
 		}
@@ -291,7 +291,7 @@ namespace GALDALOR.Instruments.Common
 					value = 0;
 				}
 				_width = value;
-				InitX();
+				BuildOutline();
 				StaticUpdate();
 			}
 		}
@@ -313,7 +313,7 @@ namespace GALDALOR.Instruments.Common
 					value = 0;
 				}
 				_innerRadius = value;
-				InitX();
+				BuildOutline();
 				StaticUpdate();
 			}
 		}
@@ -335,7 +335,7 @@ namespace GALDALOR.Instruments.Common
 					value = 0;
 				}
 				_outerRadius=value;
-				InitX();
+				BuildOutline();
 				StaticUpdate();
 			}
 		}

@@ -25,7 +25,7 @@ namespace GALDALOR.Instruments.Common
 		/// </summary>
 		private const float delta = (float)(10 * Math.PI / 180); // detail
 
-		private IScale linearScale;
+		private IScale scale;
 
 		private double startValue;
 		private double endValue;
@@ -36,8 +36,8 @@ namespace GALDALOR.Instruments.Common
 		private float outerRadius;
 
 		// Default radii used for persistence
-		private float innerRadiusF;
-		private float outerRadiusF;
+		private float defaultInnerRadius;
+		private float defaultOuterRadius;
 
 		/// <summary>
 		/// 0 means not yet set, 1 means the negative flag arrived before the value, and 2 means the
@@ -52,8 +52,8 @@ namespace GALDALOR.Instruments.Common
 		/// </summary>
 		public Annular()
 		{
-			innerRadiusF = 0.80f;
-			outerRadiusF = 0.85f;
+			defaultInnerRadius = 0.80f;
+			defaultOuterRadius = 0.85f;
 			Initialize();
 		}
 
@@ -62,7 +62,7 @@ namespace GALDALOR.Instruments.Common
 			base.Initialize(basecontrol, collection);
 
 			// Save a reference to the scale object
-			linearScale = ((AnnularCollection)collection).Scale;
+			scale = ((AnnularCollection)collection).Scale;
 
 			// 76 points is the largest outline: a 360-degree sweep gives div = 36, so 2 * 36 + 4 =
 			// 76. UpdateShape caps the sweep at 360 so it never indexes past this.
@@ -73,16 +73,16 @@ namespace GALDALOR.Instruments.Common
 
 		internal void SetRadii(float innerRadius, float outerRadius)
 		{
-			this.innerRadiusF = innerRadius;
-			this.outerRadiusF = outerRadius;
+			this.defaultInnerRadius = innerRadius;
+			this.defaultOuterRadius = outerRadius;
 
 			// A radius of -1 marks it as still unset, so only that radius takes the new default. A
 			// radius the user has already set is kept.
 			if (this.innerRadius == -1)
-				this.innerRadius = this.innerRadiusF;
+				this.innerRadius = this.defaultInnerRadius;
 
 			if (this.outerRadius == -1)
-				this.outerRadius = this.outerRadiusF;
+				this.outerRadius = this.defaultOuterRadius;
 
 			UpdateShape();
 		}
@@ -99,8 +99,8 @@ namespace GALDALOR.Instruments.Common
 			info.AddValue("Visible", visible, true);
 			// The current default radii serve as the defaults, so a radius equal to its default is
 			// omitted from the XML.
-			info.AddValue("InnerRadius", innerRadius, innerRadiusF);
-			info.AddValue("OuterRadius", outerRadius, outerRadiusF);
+			info.AddValue("InnerRadius", innerRadius, defaultInnerRadius);
+			info.AddValue("OuterRadius", outerRadius, defaultOuterRadius);
 
 			base.WriteXML(info);
 		}
@@ -116,8 +116,8 @@ namespace GALDALOR.Instruments.Common
 			info.GetValue("Visible", ref visible, true);
 			// Missing entries fall back to the radii last passed to SetRadii, not to fixed
 			// constants.
-			info.GetValue("InnerRadius", ref innerRadius, innerRadiusF);
-			info.GetValue("OuterRadius", ref outerRadius, outerRadiusF);
+			info.GetValue("InnerRadius", ref innerRadius, defaultInnerRadius);
+			info.GetValue("OuterRadius", ref outerRadius, defaultOuterRadius);
 
 			base.ReadXML(info);
 
@@ -334,10 +334,10 @@ namespace GALDALOR.Instruments.Common
 		{
 			try
 			{
-				if (linearScale != null)
+				if (scale != null)
 				{
-					float sas = linearScale.GetPosition(startValue);
-					float eas = linearScale.GetPosition(endValue);
+					float sas = scale.GetPosition(startValue);
+					float eas = scale.GetPosition(endValue);
 
 					// Equal positions would give a zero sweep. The 0.001-degree nudge keeps a thin
 					// sliver instead.
@@ -463,13 +463,13 @@ namespace GALDALOR.Instruments.Common
 			}
 			else if (context == "StartValue")
 			{
-				bar.Min = linearScale.MinValue;
-				bar.Max = linearScale.MaxValue;
+				bar.Min = scale.MinValue;
+				bar.Max = scale.MaxValue;
 			}
 			else if (context == "StopValue")
 			{
-				bar.Min = linearScale.MinValue;
-				bar.Max = linearScale.MaxValue;
+				bar.Min = scale.MinValue;
+				bar.Max = scale.MaxValue;
 			}
 		}
 

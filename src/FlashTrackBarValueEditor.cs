@@ -37,43 +37,43 @@ namespace GALDALOR.Instruments.Common
 
 					// Records which numeric type came in, so that the result is cast back to the
 					// same type after the drop-down closes.
-					int valid = 0;
+					int valueType = 0;
 					if(value is int)
 					{
 						_flashTrackBar.Value = (int)value;
-						valid = 1;
+						valueType = 1;
 					}
 					else if(value is float)
 					{
 						_flashTrackBar.Value = (float)value;
-						valid = 2;
+						valueType = 2;
 					}
 					else if(value is double)
 					{
 						_flashTrackBar.Value = (double)value;
-						valid = 3;
+						valueType = 3;
 					}
 					else if(value is byte)
 					{
 						_flashTrackBar.Value = (byte)value;
-						valid = 4;
+						valueType = 4;
 					}
 					else if(value is short)
 					{
 						_flashTrackBar.Value = (short)value;
-						valid = 5;
+						valueType = 5;
 					}
 					else if(value is long)
 					{
 						_flashTrackBar.Value = (long)value;
-						valid = 6;
+						valueType = 6;
 					}
 
 					//Drop the track bar
 					_edSvc.DropDownControl(_flashTrackBar);
-					// For any other type, valid stays 0 and the original value is returned
+					// For any other type, valueType stays 0 and the original value is returned
 					// unchanged.
-					switch(valid)
+					switch(valueType)
 					{
 						case 1:
 							value = (int)_flashTrackBar.Value;

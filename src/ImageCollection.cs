@@ -46,12 +46,12 @@ namespace GALDALOR.Instruments.Common
             IList _innerarray;
             ImageCollection _collection;
 
-            public ImageCX(ImageCollection cx)
+            public ImageCX(ImageCollection collection)
             {
-                _collection = cx;
+                _collection = collection;
                 // Holds the ArrayList reference, not a copy; the collection never replaces
                 // _objectArray (it only clears it), so this link stays valid.
-                _innerarray = cx._objectArray;
+                _innerarray = collection._objectArray;
             }
 
             public int Count							{get{return _innerarray.Count;}}

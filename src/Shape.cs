@@ -645,7 +645,7 @@ namespace GALDALOR.Instruments.Common
 			if (_insetPen != null) _insetPen.Dispose();
 			if (_raisedPen != null) _raisedPen.Dispose();
 
-			Color c;
+			Color dark;
 
 			// Set up the interior brush
 			switch (_fillType)
@@ -704,11 +704,11 @@ namespace GALDALOR.Instruments.Common
 
 			// Half-brightness shade of the back color, alpha 255. For example, Gray (128,128,128)
 			// gives (64,64,64).
-			c = Color.FromArgb(_backColor.R / 2, _backColor.G / 2, _backColor.B / 2);
+			dark = Color.FromArgb(_backColor.R / 2, _backColor.G / 2, _backColor.B / 2);
 
 			// Each channel is doubled and capped at 255. For example, Gray gives (255,255,255) and
 			// (100,50,0) gives (200,100,0).
-			Color dark = Color.FromArgb(
+			Color light = Color.FromArgb(
 				Math.Min(_backColor.R * 2, 255),
 				Math.Min(_backColor.G * 2, 255),
 				Math.Min(_backColor.B * 2, 255));
@@ -722,34 +722,34 @@ namespace GALDALOR.Instruments.Common
 
 				case BorderType.InsetThin:
 				{
-					_insetPen = new Pen(c, 1);
+					_insetPen = new Pen(dark, 1);
 					_insetPen.Alignment = PenAlignment.Left;
-					_raisedPen = new Pen(dark, 1);
+					_raisedPen = new Pen(light, 1);
 					_raisedPen.Alignment = PenAlignment.Left;
 					break;
 				}
 
 				case BorderType.InsetThick:
 				{
-					_insetPen = new Pen(c, 2);
+					_insetPen = new Pen(dark, 2);
 					_insetPen.Alignment = PenAlignment.Left;
-					_raisedPen = new Pen(dark, 2);
+					_raisedPen = new Pen(light, 2);
 					_raisedPen.Alignment = PenAlignment.Left;
 					break;
 				}
 				case BorderType.RaisedThin:
 				{
-					_insetPen = new Pen(dark, 1);
+					_insetPen = new Pen(light, 1);
 					_insetPen.Alignment = PenAlignment.Left;
-					_raisedPen = new Pen(c, 1);
+					_raisedPen = new Pen(dark, 1);
 					_raisedPen.Alignment = PenAlignment.Left;
 					break;
 				}
 				case BorderType.RaisedThick:
 				{
-					_insetPen = new Pen(dark, 2);
+					_insetPen = new Pen(light, 2);
 					_insetPen.Alignment = PenAlignment.Left;
-					_raisedPen = new Pen(c, 2);
+					_raisedPen = new Pen(dark, 2);
 					_raisedPen.Alignment = PenAlignment.Left;
 					break;
 				}

@@ -31,7 +31,7 @@ namespace GALDALOR.Instruments.Common
 		private double m_YMax = 10;
 
 		// Brushes to handle current format
-		private Brush m_MyBrush;
+		private Brush m_BackBrush;
 		private Brush m_BoxBrush;
 
 		#endregion
@@ -271,9 +271,9 @@ namespace GALDALOR.Instruments.Common
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint (e);
-			if (m_MyBrush == null)
+			if (m_BackBrush == null)
 			{
-				m_MyBrush = new SolidBrush(Color.Gray);
+				m_BackBrush = new SolidBrush(Color.Gray);
 			}
 			// The cursor is a 5x5 square whose top-left corner marks the value.
 			Rectangle cursor = ClientRectangle;
@@ -318,7 +318,7 @@ namespace GALDALOR.Instruments.Common
 
 			// The whole surface is filled in gray, not BackColor. Because the style is Opaque,
 			// this fill is all that clears the previous cursor.
-			e.Graphics.FillRectangle(m_MyBrush, ClientRectangle);
+			e.Graphics.FillRectangle(m_BackBrush, ClientRectangle);
 			e.Graphics.FillRectangle(m_BoxBrush, cursor);
 			e.Graphics.Flush();
 			if (drawString != null && drawString.Length > 0)
@@ -341,12 +341,12 @@ namespace GALDALOR.Instruments.Common
 		{
 			base.OnBackColorChanged (e);
 			// Remove any cached color
-			if ((this.m_MyBrush!=null))
+			if ((this.m_BackBrush!=null))
 			{
 				if (m_DesignMode==false)
 				{
-					this.m_MyBrush.Dispose();
-					this.m_MyBrush=null;
+					this.m_BackBrush.Dispose();
+					this.m_BackBrush=null;
 				}
 
 			}
@@ -356,12 +356,12 @@ namespace GALDALOR.Instruments.Common
 		{
 			base.OnBackgroundImageChanged (e);
 			// Remove any cached color
-			if ((this.m_MyBrush!=null))
+			if ((this.m_BackBrush!=null))
 			{
 				if (m_DesignMode==false)
 				{
-					this.m_MyBrush.Dispose();
-					this.m_MyBrush=null;
+					this.m_BackBrush.Dispose();
+					this.m_BackBrush=null;
 				}
 
 			}
@@ -373,10 +373,10 @@ namespace GALDALOR.Instruments.Common
 		protected override void OnResize(EventArgs e)
 		{
 			base.OnResize (e);
-			if ( m_MyBrush != null )
+			if ( m_BackBrush != null )
 			{
-				m_MyBrush.Dispose();
-				m_MyBrush = null;
+				m_BackBrush.Dispose();
+				m_BackBrush = null;
 			}
 		}
 

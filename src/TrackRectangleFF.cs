@@ -31,7 +31,7 @@ namespace GALDALOR.Instruments.Common
         private bool fshowvalue;
         private bool mouse_down;
 
-        private bool fuseruserinput;
+        private bool fuserinput;
         private bool reusebrush;
 
         // Events
@@ -68,7 +68,7 @@ namespace GALDALOR.Instruments.Common
             this.ymin = 0;
             this.ymax = 10;
             this.fshowpos = this.fshowvalue = false;
-            this.fuseruserinput = true;
+            this.fuserinput = true;
             this.reusebrush = true;
             this.mouse_down = false;
         }
@@ -80,17 +80,17 @@ namespace GALDALOR.Instruments.Common
         {
             get
             {
-                return this.fuseruserinput;
+                return this.fuserinput;
             }
             set
             {
-                if(value!=this.fuseruserinput)
+                if(value!=this.fuserinput)
                 {
-                    this.fuseruserinput = value;
+                    this.fuserinput = value;
 
                     // Turning editing off ends any drag in progress, so no later mouse up commits
                     // half a rectangle.
-                    if(!this.fuseruserinput)
+                    if(!this.fuserinput)
                     {
                         this.Capture = false;
                         this.mouse_down = false;
@@ -265,7 +265,7 @@ namespace GALDALOR.Instruments.Common
         {
             base.OnMouseDown( e);
 
-            if(!this.fuseruserinput) return;
+            if(!this.fuserinput) return;
 
             // Capture keeps mouse-up arriving even outside the control. mouse_down is set after
             // this first call, so the call places the anchor corner instead of resizing.
@@ -278,7 +278,7 @@ namespace GALDALOR.Instruments.Common
         {
             base.OnMouseMove (e);
 
-            if(!this.fuseruserinput || !this.mouse_down) return;
+            if(!this.fuserinput || !this.mouse_down) return;
     
             MoveTrackRect(new Point(e.X, e.Y));
         }
@@ -287,7 +287,7 @@ namespace GALDALOR.Instruments.Common
         {
             base.OnMouseUp(e);
             
-            if(!this.fuseruserinput || !this.mouse_down) return;
+            if(!this.fuserinput || !this.mouse_down) return;
 
             this.Capture = false;
             this.mouse_down = false;
