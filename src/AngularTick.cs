@@ -874,7 +874,6 @@ namespace GALDALOR.Instruments.Common
 					}
 				}
 			}
-			sFormat.Clone();
 		}
 		/// <summary>
 		/// Sets the designer slider range for each property. Dimension properties use a relative
@@ -932,7 +931,7 @@ namespace GALDALOR.Instruments.Common
 		/// </summary>
 		private void SetupAutoTick()
 		{
-			double variation, division, power=0.0, variationFactor;
+			double division, power=0.0, variationFactor;
 			long leftTickValue, rightTickValue;
 			double u;
 

@@ -23,7 +23,7 @@ namespace GALDALOR.Instruments.Common
 		/// The same 10-degree step in radians, added to or subtracted from the running angle in
 		/// UpdateShape.
 		/// </summary>
-		private const float delta = (float)(10 * Math.PI / 180); // detail
+		private const float delta = (float)(detail * Math.PI / 180);
 
 		private IScale scale;
 
@@ -372,8 +372,8 @@ namespace GALDALOR.Instruments.Common
 					float a = (float)((sweepStartAngle - 180.0) * Math.PI / 180); 
 
 					// Convert from XR to XY format.
-					values[0].X = (float)(-outerRadius) * (float)Math.Sin(a);
-					values[0].Y = (float)(-outerRadius) * (float)Math.Cos(a);
+					values[0].X = -outerRadius * (float)Math.Sin(a);
+					values[0].Y = -outerRadius * (float)Math.Cos(a);
 					int i;
 					for (i = 1; i <= div; ++i)
 					{
@@ -402,12 +402,10 @@ namespace GALDALOR.Instruments.Common
 						a = a - delta;
 					}
 
-					float counter = 76f;
-
 					// Every slot up to 76 is padded with the final inner point. The path therefore
 					// always has 76 points, and stale points from an earlier, wider sweep are
 					// overwritten.
-					for (int k = div2 - 1; k < counter; ++k)
+					for (int k = div2 - 1; k < values.Length; ++k)
 					{
 						values[k].X = -innerRadius * (float)Math.Sin(a);
 						values[k].Y = -innerRadius * (float)Math.Cos(a);

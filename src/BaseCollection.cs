@@ -105,7 +105,7 @@ namespace GALDALOR.Instruments.Common
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return (IEnumerator) new List_Enumerator(this);
+			return new List_Enumerator(this);
 		}
 
 		protected abstract IBaseObject CreateObject();
@@ -208,8 +208,7 @@ namespace GALDALOR.Instruments.Common
 			{
 				// Any failure here is ignored, such as having no control, a control that is not a
 				// Control, or no container.
-				object o = Object;
-				((Control) this._control).Container.Remove((System.ComponentModel.IComponent) o);
+				((Control) this._control).Container.Remove((System.ComponentModel.IComponent) Object);
 			}
 			catch{}
 			((BaseObject) Object).Dispose();
@@ -375,15 +374,14 @@ namespace GALDALOR.Instruments.Common
 			System.Drawing.Drawing2D.Matrix mx = g.Transform;
 			foreach(IBaseObject o in _list)
 			{
-				((IBaseObject) o).OnPaint(g);
+				o.OnPaint(g);
 				g.Transform = mx;
 			}
 		}
 
 		protected override IBaseObject CreateObject()
 		{
-			IBaseObject bo = Create();
-			return bo;
+			return Create();
 		}
 
 		/// <summary>

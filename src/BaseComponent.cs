@@ -48,7 +48,7 @@ namespace GALDALOR.Instruments.Common
 		{
 			// The collection disposes the object and drops it from its list. Without a collection,
 			// true is still returned and nothing changes.
-			if(_collection!=null) _collection.RemoveObject((IBaseObject) this);
+			if(_collection!=null) _collection.RemoveObject(this);
 			return true;
 		}
 		/// <summary>

@@ -405,8 +405,8 @@ namespace GALDALOR.Instruments.Common
 
 		internal void ShowConfigDialog()
 		{
-			UIConfigDialog dlg = new UIConfigDialog((BaseControl)this);
-			IBaseControl control = this as IBaseControl;
+			UIConfigDialog dlg = new UIConfigDialog(this);
+			IBaseControl control = this;
 			dlg.Control = control;
 			control.ConfigureDialog(dlg);
 			dlg.ShowDialog();

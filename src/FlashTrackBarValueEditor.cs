@@ -82,7 +82,7 @@ namespace GALDALOR.Instruments.Common
 							value = (float)_flashTrackBar.Value;
 							break;
 						case 3:
-							value = (double)_flashTrackBar.Value;
+							value = _flashTrackBar.Value;
 							break;
 						case 4:
 							value = (byte)_flashTrackBar.Value;
@@ -124,7 +124,7 @@ namespace GALDALOR.Instruments.Common
 			else if(pd.GetValue(cont.Instance) is float)
 				pd.SetValue(cont.Instance, (float) _flashTrackBar.Value);
 			else if(pd.GetValue(cont.Instance) is double)
-				pd.SetValue(cont.Instance, (double) _flashTrackBar.Value);
+				pd.SetValue(cont.Instance, _flashTrackBar.Value);
 			else if(pd.GetValue(cont.Instance) is byte)
 				pd.SetValue(cont.Instance, (byte) _flashTrackBar.Value);
 

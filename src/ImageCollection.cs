@@ -334,11 +334,9 @@ namespace GALDALOR.Instruments.Common
             _dialog = dlg;
             _treeNode = treenode;
 
-            long index = 1;
             foreach(ImageObject co in _objectArray)
             {
                 _dialog.AddObject(co,treenode);
-                index++;
             }
         }
         void IBaseObject.TreeGetFocus()
@@ -386,8 +384,7 @@ namespace GALDALOR.Instruments.Common
                 XMLPersist info = new XMLPersist(XMLMode.StringWrite,"");
                 ((IBaseControl)this).WriteXML(info);
                 info.Close();
-                XMLDataType s = new XMLDataType(info.DataString);
-                return s;
+                return new XMLDataType(info.DataString);
             }
             set
             {

@@ -16,8 +16,7 @@ namespace GALDALOR.Instruments.Common
 		/// </summary>
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
-			MouseButtons mb = e.Button;
-			if (mb == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
 				//set value on selected value changing
 				this.edSvc.CloseDropDown();

@@ -216,8 +216,8 @@ namespace GALDALOR.Instruments.Common
 					o[3] = r.Height;
 					// A flag is true only when the coordinate is already negative, so passing it
 					// back to the constructor leaves the value unchanged.
-					o[4] = (r.X<0)?true:false;
-					o[5] = (r.Y<0)?true:false;
+					o[4] = r.X<0;
+					o[5] = r.Y<0;
 					return new System.ComponentModel.Design.Serialization.InstanceDescriptor(ci,o);
 				}
 			}

@@ -237,7 +237,7 @@ namespace GALDALOR.Instruments.Common
 				// components count as equal and are not written.
 				if(def.ToArgb() != col.ToArgb()) 
 				{
-					xwriter.WriteAttributeString(Name , ((Color)Value).ToArgb().ToString());
+					xwriter.WriteAttributeString(Name , col.ToArgb().ToString());
 				}
 
 			}
@@ -624,8 +624,7 @@ namespace GALDALOR.Instruments.Common
 			{
 				string sval = root.Attributes[Name].Value;
 				EnumConverter econv = new EnumConverter(Value.GetType());
-				Enum result = (Enum)econv.ConvertFromString(sval);
-				return result;
+				return (Enum)econv.ConvertFromString(sval);
 			}
 			catch
 			{}
@@ -702,8 +701,7 @@ namespace GALDALOR.Instruments.Common
 					if(Value is Enum) 
 					{
 						EnumConverter econv = new EnumConverter(Value.GetType());
-						Enum result = (Enum)econv.ConvertFromString(sval);
-						return result;
+						return (Enum)econv.ConvertFromString(sval);
 					}
 					if(Value is Color) 
 					{
@@ -939,7 +937,7 @@ namespace GALDALOR.Instruments.Common
 			{
 				if(Default.ToArgb() != value.ToArgb()) 
 				{
-					xwriter.WriteAttributeString(Name , ((Color)value).ToArgb().ToString());
+					xwriter.WriteAttributeString(Name , value.ToArgb().ToString());
 				}
 			}
 		}
