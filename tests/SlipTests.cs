@@ -6,7 +6,7 @@ using Xunit;
 namespace GALDALOR.Instruments.Common.Tests
 {
 	/// <summary>
-	/// The three slips of issue 4: each test failed before its mend.
+	/// Unset band radii, the toolbar the selection handler manages, and a shape's attribute order.
 	/// </summary>
 	public class SlipTests
 	{
